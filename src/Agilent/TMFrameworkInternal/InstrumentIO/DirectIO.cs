@@ -368,9 +368,8 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
             try
             {
                 // Perform actual instantiation
-                Type IResourceManager3Type = Type.GetTypeFromCLSID(new Guid("DB8CBF1C-D6D3-11D4-AA51-00A024EE30BD"));
-                // The COM object is created from its CLSID at run time.
-                resMgr = (InteropVisa.ResourceManager)Activator.CreateInstance(IResourceManager3Type);
+                // The interop type's new creates the COM object.
+                resMgr = new InteropVisa.ResourceManager();
                 // Locking only chooses the open mode; an exclusive lock waits up to
                 // waitForLockTimeout milliseconds for the instrument.
                 InteropVisa.AccessMode accessMode = locked ? InteropVisa.AccessMode.EXCLUSIVE_LOCK : InteropVisa.AccessMode.NO_LOCK;
@@ -397,10 +396,8 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
                 // The termination character is set to the newline even when termination reads are
                 // off, so enabling them later already uses the newline.
                 m_iMessage.TerminationCharacter = Convert.ToByte(s_defaultTermChar);
-                // The formatted I/O object is created the same way as the resource manager, by
-                // CLSID.
-                m_iFormattedIO = (InteropVisa.FormattedIO488)Activator.CreateInstance(
-                    Type.GetTypeFromCLSID(new Guid("DB8CBF1D-D6D3-11D4-AA51-00A024EE30BD")));
+                // The formatted I/O object is created the same way as the resource manager.
+                m_iFormattedIO = new InteropVisa.FormattedIO488();
                 // Every formatted read and write goes through this session from now on.
                 m_iFormattedIO.IO = m_iMessage;
 
@@ -422,7 +419,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
             catch (COMException cex)
             {
                 // Note that this will only help clean up if we initialized far enough to create runtime callable
-                // wrapper instances (i.e. the above statement call to CreateInstance). The CLR still will chuck them, 
+                // wrapper instances (i.e. the above creation of the resource manager). The CLR still will chuck them, 
                 // though, so by dealing with exceptions never thrown now, we hopefully handle any future errors as well.
                 try
                 {
@@ -443,7 +440,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
             }
             finally
             {
-                // resMgr is null only when CreateInstance itself failed.
+                // resMgr is null only when creating it failed.
                 if (resMgr != null)
                 {
                     // From the Spec:
@@ -454,7 +451,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
                     // remove the attribute VI_ATTR_RM_SESSION.” 
                     // i.e. when the RM is used to create a new VISA session, the session will call in to Close the RM. Thus any open object needs to tell
                     // the RM that there's no more work by release the ref count on the RM object
-                    while (Marshal.ReleaseComObject(resMgr) > 0);
+                    while (Marshal.IsComObject(resMgr) && Marshal.ReleaseComObject(resMgr) > 0);
                 }
             }
 
@@ -509,7 +506,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 				// Release COM references.
 				// All releases happen only here, so that Dispose can be called as many
 				// times as one likes; every other member calls VerifyNotDisposed() first.
-				// Each COM reference is released until its RCW count drops to zero.
+				// Each reference that is a COM object is released until its RCW count drops to zero.
 
 
 				// Unwrap the formatted I/O object
@@ -518,7 +515,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 					// Detaching first makes the formatted I/O object drop its reference to the
 					// session before the session is closed.
 					m_iFormattedIO.IO = null;
-					while (Marshal.ReleaseComObject(m_iFormattedIO) > 0);
+					while (Marshal.IsComObject(m_iFormattedIO) && Marshal.ReleaseComObject(m_iFormattedIO) > 0);
 					// Nulled so a later Dispose, or a failed constructor, skips this block.
 					m_iFormattedIO = null;
 				}
@@ -528,8 +525,8 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 					// Closing the session also ends any lock this session held on the instrument.
 					m_iMessage.Close();
 					// Same release-until-zero rule as for the formatted I/O object.
-					while (Marshal.ReleaseComObject(m_iMessage)
-						> 0);
+					while (Marshal.IsComObject(m_iMessage)
+						&& Marshal.ReleaseComObject(m_iMessage) > 0);
 					// After this, the nested bus accessors would see null, but VerifyNotDisposed
 					// stops them first.
 					m_iMessage = null;
