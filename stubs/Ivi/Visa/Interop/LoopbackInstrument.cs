@@ -20,6 +20,12 @@ namespace Ivi.Visa.Interop
 		private readonly object m_sync = new object();
 		private bool m_requestingService;
 		private int m_triggerCount;
+		private LineState m_renState = LineState.STATE_ASSERTED;
+
+		/// <summary>
+		/// Raised, outside the device's lock, each time the device requests service.
+		/// </summary>
+		internal event EventHandler ServiceRequested;
 
 		/// <summary>
 		/// The device behind a resource name, made on first use.
@@ -55,6 +61,8 @@ namespace Ivi.Visa.Interop
 				if (requestService) m_requestingService = true;
 				Monitor.PulseAll(m_sync);
 			}
+			EventHandler handler = ServiceRequested;
+			if (requestService && handler != null) handler(this, EventArgs.Empty);
 		}
 
 		/// <summary>
@@ -101,10 +109,29 @@ namespace Ivi.Visa.Interop
 		{
 			lock (m_sync)
 			{
-				m_output.Clear();
-				m_ends.Clear();
+				DiscardOutput();
 				m_requestingService = false;
 			}
+		}
+
+		/// <summary>
+		/// Drops the output not yet read.
+		/// </summary>
+		internal void DiscardOutput()
+		{
+			lock (m_sync)
+			{
+				m_output.Clear();
+				m_ends.Clear();
+			}
+		}
+
+		/// <summary>
+		/// The bytes held for reading.
+		/// </summary>
+		internal int BytesAvailable
+		{
+			get { lock (m_sync) return m_output.Count; }
 		}
 
 		/// <summary>
@@ -113,6 +140,20 @@ namespace Ivi.Visa.Interop
 		internal void Trigger()
 		{
 			Interlocked.Increment(ref m_triggerCount);
+		}
+
+		/// <summary>
+		/// The remote enable line: deasserted by modes 0 and 2, asserted by every other mode.
+		/// </summary>
+		internal LineState RenState
+		{
+			get { return m_renState; }
+		}
+
+		internal void ControlRen(RENControlConst mode)
+		{
+			m_renState = mode == RENControlConst.GPIB_REN_DEASSERT || mode == RENControlConst.GPIB_REN_GTL_AND_DEASSERT
+				? LineState.STATE_UNASSERTED : LineState.STATE_ASSERTED;
 		}
 	}
 }

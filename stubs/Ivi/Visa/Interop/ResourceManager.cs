@@ -13,23 +13,13 @@ namespace Ivi.Visa.Interop
 			string expandedName = name.UnaliasedExpandedResourceName;
 
 			VisaSession session;
-			if (name.ResourceType != VisaResourceType.Instr)
-			{
-				throw VisaSession.Error(VisaStatus.ErrorResourceNotFound);
-			}
-			switch (name.InterfaceType)
-			{
-				case VisaInterfaceType.Asrl:
-					session = new SerialSession(expandedName);
-					break;
-				case VisaInterfaceType.Gpib:
-				case VisaInterfaceType.TcpIp:
-				case VisaInterfaceType.Usb:
-					session = new InstrSession(expandedName, name.InterfaceType);
-					break;
-				default:
-					throw VisaSession.Error(VisaStatus.ErrorResourceNotFound);
-			}
+			if (name.ResourceType == VisaResourceType.Socket) session = new SocketSession(expandedName, openTimeout);
+			else if (name.ResourceType != VisaResourceType.Instr) throw VisaSession.Error(VisaStatus.ErrorResourceNotFound);
+			else if (name.InterfaceType == VisaInterfaceType.Gpib) session = new GpibSession(expandedName);
+			else if (name.InterfaceType == VisaInterfaceType.Asrl) session = new SerialSession(expandedName);
+			else if (name.InterfaceType == VisaInterfaceType.TcpIp) session = new TcpipInstrSession(expandedName);
+			else if (name.InterfaceType == VisaInterfaceType.Usb) session = new UsbSession(expandedName);
+			else throw VisaSession.Error(VisaStatus.ErrorResourceNotFound);
 
 			if (mode == AccessMode.EXCLUSIVE_LOCK)
 			{

@@ -1,7 +1,10 @@
 // Stand-in for a session of the VISA COM library (Ivi.Visa.Interop): what every message-based
 // session shares, namely its attributes, its status and the process-wide exclusive locks.
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Agilent.TMFrameworkInternal.InstrumentIO;
@@ -17,6 +20,11 @@ namespace Ivi.Visa.Interop
 		private static readonly Dictionary<string, VisaSession> s_lockOwners = new Dictionary<string, VisaSession>();
 
 		private readonly string m_resourceName;
+
+		/// <summary>
+		/// The parts of the expanded resource name, such as "GPIB0", "22" and "INSTR".
+		/// </summary>
+		protected readonly string[] m_parts;
 		private readonly short m_interfaceType;
 		private int m_timeout = 2000;
 		protected byte m_termChar = 0x0A;
@@ -27,6 +35,7 @@ namespace Ivi.Visa.Interop
 		protected VisaSession(string resourceName, VisaInterfaceType interfaceType)
 		{
 			m_resourceName = resourceName;
+			m_parts = resourceName.Split(new string[] { "::" }, StringSplitOptions.None);
 			m_interfaceType = (short)interfaceType;
 		}
 
@@ -107,6 +116,40 @@ namespace Ivi.Visa.Interop
 		{
 			byte[] command = System.Text.Encoding.ASCII.GetBytes("*TRG\n");
 			Write(ref command, command.Length);
+		}
+
+		/// <summary>
+		/// The board number that ends the first part of a resource name, such as 0 in "GPIB0".
+		/// </summary>
+		protected static short BoardNumber(string firstPart)
+		{
+			return short.Parse(firstPart.Substring(firstPart.TrimEnd("0123456789".ToCharArray()).Length));
+		}
+
+		/// <summary>
+		/// A number part of a resource name, decimal or 0x-hexadecimal.
+		/// </summary>
+		protected static short Number(string part)
+		{
+			int value;
+			VisaResourceName.TryParseNumber(part, out value);
+			return unchecked((short)value);
+		}
+
+		/// <summary>
+		/// The IP address of host, looked up by DNS: its first IPv4 address where it has one.
+		/// </summary>
+		protected string HostAddress(string host)
+		{
+			try
+			{
+				IPAddress[] addresses = Dns.GetHostAddresses(host);
+				return (Array.Find(addresses, a => a.AddressFamily == AddressFamily.InterNetwork) ?? addresses[0]).ToString();
+			}
+			catch (SocketException)
+			{
+				throw Fail(VisaStatus.ErrorResourceNotFound);
+			}
 		}
 
 		/// <summary>
