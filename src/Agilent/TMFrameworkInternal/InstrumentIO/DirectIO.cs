@@ -27,8 +27,8 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 		/// </summary>
 		private object m_disposeSyncObj = new object();
 		/// <summary>
-		/// Guards m_serviceRequestDelegate while handlers are removed or invoked, so a removal
-		/// cannot interleave with a callback walking the invocation list.
+		/// Guards m_serviceRequestDelegate while handlers are added, removed or invoked, so a
+		/// change cannot interleave with a callback walking the invocation list.
 		/// </summary>
 		private object m_serviceRequestDelSyncObj = new object();
 
@@ -3246,73 +3246,82 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 				Justification="Rethrows wrapped or very rare")]
 			add
 			{
-				// The disposed check comes first.
-				VerifyNotDisposed();
-
-				// Sockets don't support SRQ's.
-				if (m_iMessage is InteropVisa.ITcpipSocket)
+				// Both locks, taken in the callback path's order, make the disposed check, the
+				// subscription and the handler install one step that no other subscription,
+				// removal or Dispose can interleave with.
+				lock (m_disposeSyncObj)
+				lock (m_serviceRequestDelSyncObj)
 				{
-					// Thrown before the delegate is changed, so a rejected add leaves the
-					// subscribers unchanged.
-					throw new NotSupportedException(
-						SR.GetString("Srq_NotSupportedBySocket"));
-				}
+					// The disposed check comes first.
+					VerifyNotDisposed();
 
-				// Stash the user's new SRQ handler with others that we've already registered.
-				m_serviceRequestDelegate += value;
-
-				// Tell the instrument to generate SRQ's.
-				if (m_serviceRequestCallback == null)
-				{
-					// Create a new IEventHandler instance.
-					m_serviceRequestCallback = new InternalServiceRequestCallback(this);
-
-					// Whenever an entry is modified here, UninstallServiceRequestHandler
-					// should mirror the modification.
-					// Install IEventHandler implementor using Ivi's event installation process.
-					// In the old Dio, this is done when the SRQ is first added; we need to
-					// do that here as well.
-					try
+					// Sockets don't support SRQ's.
+					if (m_iMessage is InteropVisa.ITcpipSocket)
 					{
-						// The session object also implements VISA's event manager interface.
-						InteropVisa.IEventManager iEventManager
-							= (InteropVisa.IEventManager)m_iMessage;
-
-						// The callback's explicit interface implementation is what VISA will call.
-						InteropVisa.IEventHandler iEventHandler
-							= (InteropVisa.IEventHandler) m_serviceRequestCallback;
-						// Install and enable must use the same handle value.
-						Int32 srqHandle;
-						// Read from UserHandle, which is also what the uninstall passes.
-						srqHandle = (Int32) m_serviceRequestCallback.UserHandle;
-
-						// The handler must be installed before the event is enabled.
-						iEventManager.InstallHandler(
-							InteropVisa.EventType.EVENT_SERVICE_REQ,
-							iEventHandler,
-							srqHandle,
-							0);
-						// Events are delivered through the installed handler, not queued.
-						iEventManager.EnableEvent(
-							InteropVisa.EventType.EVENT_SERVICE_REQ,
-							InteropVisa.EventMechanism.EVENT_HNDLR,
-							srqHandle);
-
-						// Logs the handle so it can be matched with the uninstall trace line.
-						if (s_traceSwitch.TraceInfo) LogTraceInfo(
-							System.String.Format(
-							"installed SRQ handler {0}",
-							srqHandle));
+						// Thrown before the delegate is changed, so a rejected add leaves the
+						// subscribers unchanged.
+						throw new NotSupportedException(
+							SR.GetString("Srq_NotSupportedBySocket"));
 					}
-					catch (COMException ex)
+
+					// Stash the user's new SRQ handler with others that we've already registered.
+					m_serviceRequestDelegate += value;
+
+					// Tell the instrument to generate SRQ's.
+					if (m_serviceRequestCallback == null)
 					{
-						// If the install or enable fails, the new delegate and the callback stay
-						// set, so a later add does not retry the install.
-						Exception exceptionToThrow = ConvertCOMExceptionToVisaException(ex);
-						if (exceptionToThrow != ex)
-							throw exceptionToThrow;
-						else
-							throw;
+						// Create a new IEventHandler instance.
+						m_serviceRequestCallback = new InternalServiceRequestCallback(this);
+
+						// Whenever an entry is modified here, UninstallServiceRequestHandler
+						// should mirror the modification.
+						// Install IEventHandler implementor using Ivi's event installation process.
+						// In the old Dio, this is done when the SRQ is first added; we need to
+						// do that here as well.
+						try
+						{
+							// The session object also implements VISA's event manager interface.
+							InteropVisa.IEventManager iEventManager
+								= (InteropVisa.IEventManager)m_iMessage;
+
+							// The callback's explicit interface implementation is what VISA will call.
+							InteropVisa.IEventHandler iEventHandler
+								= (InteropVisa.IEventHandler) m_serviceRequestCallback;
+							// Install and enable must use the same handle value.
+							Int32 srqHandle;
+							// Read from UserHandle, which is also what the uninstall passes.
+							srqHandle = (Int32) m_serviceRequestCallback.UserHandle;
+
+							// The handler must be installed before the event is enabled.
+							iEventManager.InstallHandler(
+								InteropVisa.EventType.EVENT_SERVICE_REQ,
+								iEventHandler,
+								srqHandle,
+								0);
+							// Events are delivered through the installed handler, not queued.
+							iEventManager.EnableEvent(
+								InteropVisa.EventType.EVENT_SERVICE_REQ,
+								InteropVisa.EventMechanism.EVENT_HNDLR,
+								srqHandle);
+
+							// Logs the handle so it can be matched with the uninstall trace line.
+							if (s_traceSwitch.TraceInfo) LogTraceInfo(
+								System.String.Format(
+								"installed SRQ handler {0}",
+								srqHandle));
+						}
+						catch (COMException ex)
+						{
+							// If the install or enable fails, the new delegate and the callback are
+							// dropped again, so a later add retries the install.
+							m_serviceRequestDelegate -= value;
+							m_serviceRequestCallback = null;
+							Exception exceptionToThrow = ConvertCOMExceptionToVisaException(ex);
+							if (exceptionToThrow != ex)
+								throw exceptionToThrow;
+							else
+								throw;
+						}
 					}
 				}
 			}
@@ -3330,8 +3339,10 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 				// throws instead.
 				if (Thread.CurrentThread == m_serviceRequestThread) throw new InvalidOperationException(SR.GetString("Ex_CantCallMethodOnSrqThread"));
 
-				// Taken without the dispose lock, unlike the callback path, which takes the
-				// dispose lock first.
+				// The dispose lock is taken first, as on the callback path, so Dispose cannot close
+				// the session while the handler is uninstalled here; once Dispose is done, the
+				// delegate is null and nothing is removed.
+				lock (m_disposeSyncObj)
 				lock (m_serviceRequestDelSyncObj)
 				{
 					// Unregister the user's handler for this SRQ object.
