@@ -495,12 +495,17 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 				// Unregister the object's ServiceRequest event handler.
 				m_serviceRequestDelegate = null;
 
-				// The handler is uninstalled only while the session is still open; a COM failure
-				// here leaves Dispose before the references are released.
+				// The handler is uninstalled only while the session is still open; a failure here
+				// is passed over, as closing the session below removes the handler as well.
 				if (m_serviceRequestCallback != null && m_iMessage != null)
 				{
 					// This sets m_serviceRequestCallback to null even when the uninstall fails.
-					UninstallServiceRequestHandler();
+					try
+					{
+						UninstallServiceRequestHandler();
+					}
+					catch (VisaException) { }
+					catch (COMException) { }
 				}
 
 				// Release COM references.
@@ -523,17 +528,26 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 				if (m_iMessage != null)
 				{
 					// Closing the session also ends any lock this session held on the instrument.
-					m_iMessage.Close();
-					// Same release-until-zero rule as for the formatted I/O object.
-					while (Marshal.IsComObject(m_iMessage)
-						&& Marshal.ReleaseComObject(m_iMessage) > 0);
-					// After this, the nested bus accessors would see null, but VerifyNotDisposed
-					// stops them first.
-					m_iMessage = null;
+					// Should Close fail, its error still reaches the caller, but the finally
+					// releases the session all the same and marks this object disposed.
+					try
+					{
+						m_iMessage.Close();
+					}
+					finally
+					{
+						// Same release-until-zero rule as for the formatted I/O object.
+						while (Marshal.IsComObject(m_iMessage)
+							&& Marshal.ReleaseComObject(m_iMessage) > 0);
+						// After this, the nested bus accessors would see null, but VerifyNotDisposed
+						// stops them first.
+						m_iMessage = null;
+						m_disposed = true;
+					}
 				}
 
-				// Set last, so a failure part-way through leaves the object not marked disposed
-				// and Dispose can run again.
+				// Set last, so a failure before the session is released leaves the object not
+				// marked disposed and Dispose can run again.
 				m_disposed = true;
 
 				// Written only after the flag is set.
