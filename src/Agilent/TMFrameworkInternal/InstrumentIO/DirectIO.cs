@@ -3171,9 +3171,9 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 				// The rejected count goes into the exception.
 				throw new System.ArgumentOutOfRangeException("count", count, message);
 			}
-			// With a length of 10, index 4 with count 6 passes and count 7 fails. Because index
-			// must be less than the length, an empty array always throws, even with count 0.
-			if (index >= bytes.Length
+			// With a length of 10, index 4 with count 6 passes and count 7 fails. Index must be
+			// less than the length, but an empty array takes index 0 with count 0, an empty write.
+			if ((index >= bytes.Length && bytes.Length > 0)
 				|| count > bytes.Length - index)
 			{
 				// The message does not say whether index or count was out of range.
