@@ -1180,8 +1180,8 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 			// Only COMException is converted.
 			try
 			{
-				// Narrowed to Int16 to match the public return type.
-				return (Int16)m_iMessage.ReadSTB();
+				// VISA returns the status byte as an Int16, the public return type.
+				return m_iMessage.ReadSTB();
 			}
 			catch (COMException ex)
 			{
@@ -1364,7 +1364,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 			Object arg1)
 		{
 			// Packed in the same way for the params overload.
-			Object[] args = new Object[2] { (Object)arg0, (Object)arg1 };
+			Object[] args = new Object[2] { arg0, arg1 };
 			// Same path as the other format overloads.
 			Write(format, args);
 		}
@@ -1378,7 +1378,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 			Object arg2)
 		{
 			// Packed in the same way for the params overload.
-			Object[] args = new Object[3] { (Object)arg0, (Object)arg1, (Object)arg2 };
+			Object[] args = new Object[3] { arg0, arg1, arg2 };
 			// Same path as the other format overloads.
 			Write(format, args);
 		}
@@ -1458,7 +1458,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 			Object arg1)
 		{
 			// NewLine is appended before formatting, as in the one-argument overload.
-			Object[] args = new Object[2] { (Object)arg0, (Object)arg1 };
+			Object[] args = new Object[2] { arg0, arg1 };
 			// Same path as the other WriteLine overloads.
 			Write(format + NewLine, args);
 		}
@@ -1472,7 +1472,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 			Object arg2)
 		{
 			// NewLine is appended before formatting, as in the one-argument overload.
-			Object[] args = new Object[3] { (Object)arg0, (Object)arg1, (Object)arg2 };
+			Object[] args = new Object[3] { arg0, arg1, arg2 };
 			// Same path as the other WriteLine overloads.
 			Write(format + NewLine, args);
 		}
@@ -1497,7 +1497,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 			{
 				// The type is given explicitly as an unsigned byte.
 				m_iFormattedIO.WriteNumber(
-					(object) (Byte) value,
+					value,
 					InteropVisa.IEEEASCIIType.ASCIIType_UI1,
 					false);
 				// The last argument of WriteNumber is false, so flushing depends only on
@@ -1525,7 +1525,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 			{
 				// The type is given as a two-byte integer.
 				m_iFormattedIO.WriteNumber(
-					(object) (Int16) value,
+					value,
 					InteropVisa.IEEEASCIIType.ASCIIType_I2,
 					false);
 				// Flushing depends only on AutoFlush.
@@ -1552,7 +1552,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 			{
 				// The type is given as a four-byte integer.
 				m_iFormattedIO.WriteNumber(
-					(object) (Int32) value,
+					value,
 					InteropVisa.IEEEASCIIType.ASCIIType_I4,
 					false);
 				// Flushing depends only on AutoFlush.
@@ -1585,7 +1585,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 			{
 				// The type is given as a single-precision real.
 				m_iFormattedIO.WriteNumber(
-					(object) (Single) value,
+					value,
 					InteropVisa.IEEEASCIIType.ASCIIType_R4,
 					false);
 				// Flushing depends only on AutoFlush.
@@ -1617,7 +1617,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 			{
 				// The type is given as a double-precision real.
 				m_iFormattedIO.WriteNumber(
-					(object) (Double) value,
+					value,
 					InteropVisa.IEEEASCIIType.ASCIIType_R8,
 					false);
 				// Flushing depends only on AutoFlush.
@@ -1644,7 +1644,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 			{
 				// With the Any type, VISA chooses the form from the boxed value's runtime type.
 				m_iFormattedIO.WriteNumber(
-					(object) value,
+					value,
 					InteropVisa.IEEEASCIIType.ASCIIType_Any,
 					false);
 				// Flushing depends only on AutoFlush.
@@ -3300,11 +3300,11 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 
 							// The callback's explicit interface implementation is what VISA will call.
 							InteropVisa.IEventHandler iEventHandler
-								= (InteropVisa.IEventHandler) m_serviceRequestCallback;
+								= m_serviceRequestCallback;
 							// Install and enable must use the same handle value.
 							Int32 srqHandle;
 							// Read from UserHandle, which is also what the uninstall passes.
-							srqHandle = (Int32) m_serviceRequestCallback.UserHandle;
+							srqHandle = m_serviceRequestCallback.UserHandle;
 
 							// The handler must be installed before the event is enabled.
 							iEventManager.InstallHandler(
@@ -3553,7 +3553,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 
 			// Only interface-facility (4) HRESULTs with a code below 0xFF are mapped. For example,
 			// 0x80040011 becomes 0xBFFF0011, while 0x80070005 stays unchanged.
-			if (facility == (Int32)0x00000004 && error < 0xFF)
+			if (facility == 0x00000004 && error < 0xFF)
 				return (Int32)error | unchecked((Int32)0xBFFF0000);
 			else
 				return hresult;
