@@ -704,7 +704,7 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 				{
 					// Any lock state other than no lock, including a shared lock, counts as
 					// locked.
-					return m_iMessage.LockState == InteropVisa.LockState.VI_NO_LOCK ? false : true;
+					return m_iMessage.LockState != InteropVisa.LockState.VI_NO_LOCK;
 				}
 				catch (COMException ex)
 				{
@@ -788,15 +788,13 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 			get
 			{
 				VerifyNotDisposed();
-				Int32 status;
 				try
 				{
 					// For example, 0x80040011 maps to 0xBFFF0011; see
 					// ConvertHResultToVisaStatusCode.
-					status = ConvertHResultToVisaStatusCode(m_iMessage.LastStatus);
 					// The converted number is cast straight to VisaStatus, so codes with no named
 					// member still come through.
-					return (VisaStatus)status;
+					return (VisaStatus)ConvertHResultToVisaStatusCode(m_iMessage.LastStatus);
 				}
 				catch (COMException ex)
 				{
@@ -2176,19 +2174,13 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 
 			try
 			{
-				// Holds the boxed value returned by VISA.
-				Object temp;
-				// The byte type is requested, but the result is unboxed below as a double.
-				temp = m_iFormattedIO.ReadNumber(
-												InteropVisa.IEEEASCIIType.ASCIIType_UI1,
-												m_autoFlush);
-				// Holds the unboxed double.
-				double dtemp;
+				// The byte type is requested, but the result is unboxed as a double.
 				// Unboxing needs a boxed Double; any other boxed type throws InvalidCastException,
 				// which is not converted.
-				dtemp = (double)temp;
 				// The conversion truncates toward zero; for example, 7.9 becomes 7.
-				return (Byte)dtemp;
+				return (Byte)(double)m_iFormattedIO.ReadNumber(
+												InteropVisa.IEEEASCIIType.ASCIIType_UI1,
+												m_autoFlush);
 			}
 			catch (COMException ex)
 			{
@@ -2214,18 +2206,12 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 
 			try
 			{
-				// Holds the boxed value returned by VISA.
-				Object temp;
 				// The two-byte integer type is requested, but the result is unboxed as a double.
-				temp = m_iFormattedIO.ReadNumber(
+				// Same unboxing rule as ReadNumberAsByte.
+				// Truncates toward zero; for example, -3.6 becomes -3.
+				return (Int16)(double)m_iFormattedIO.ReadNumber(
 												InteropVisa.IEEEASCIIType.ASCIIType_I2,
 												m_autoFlush);
-				// Holds the unboxed double.
-				double dtemp;
-				// Same unboxing rule as ReadNumberAsByte.
-				dtemp = (double)temp;
-				// Truncates toward zero; for example, -3.6 becomes -3.
-				return (Int16)dtemp;
 			}
 			catch (COMException ex)
 			{
@@ -2250,18 +2236,12 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 			// but we choose to pass any other HRESULTs back to the caller.
 			try
 			{
-				// Holds the boxed value returned by VISA.
-				Object temp;
 				// The four-byte integer type is requested, but the result is unboxed as a double.
-				temp = m_iFormattedIO.ReadNumber(
+				// Same unboxing rule as ReadNumberAsByte.
+				// Truncates toward zero.
+				return (Int32)(double)m_iFormattedIO.ReadNumber(
 												InteropVisa.IEEEASCIIType.ASCIIType_I4,
 												m_autoFlush);
-				// Holds the unboxed double.
-				double dtemp;
-				// Same unboxing rule as ReadNumberAsByte.
-				dtemp = (double)temp;
-				// Truncates toward zero.
-				return (Int32)dtemp;
 			}
 			catch (COMException ex)
 			{
@@ -2287,18 +2267,12 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 
 			try
 			{
-				// Holds the boxed value returned by VISA.
-				Object temp;
 				// The single-precision type is requested, but the result is unboxed as a double.
-				temp = m_iFormattedIO.ReadNumber(
+				// Same unboxing rule as ReadNumberAsByte.
+				// Narrowing to single precision rounds off digits beyond its precision.
+				return (Single)(double)m_iFormattedIO.ReadNumber(
 												InteropVisa.IEEEASCIIType.ASCIIType_R4,
 												m_autoFlush);
-				// Holds the unboxed double.
-				double dtemp;
-				// Same unboxing rule as ReadNumberAsByte.
-				dtemp = (double)temp;
-				// Narrowing to single precision rounds off digits beyond its precision.
-				return (Single)dtemp;
 			}
 			catch (COMException ex)
 			{
@@ -2324,14 +2298,10 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 
 			try
 			{
-				// Holds the boxed value returned by VISA.
-				Object temp;
-				// The double type is requested.
-				temp = m_iFormattedIO.ReadNumber(
+				// The double type is requested, and the double is returned with no narrowing.
+				return (double)m_iFormattedIO.ReadNumber(
 												InteropVisa.IEEEASCIIType.ASCIIType_R8,
 												m_autoFlush);
-				// The double is returned with no narrowing.
-				return (double)temp;
 			}
 			catch (COMException ex)
 			{
@@ -3301,10 +3271,9 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 							// The callback's explicit interface implementation is what VISA will call.
 							InteropVisa.IEventHandler iEventHandler
 								= m_serviceRequestCallback;
-							// Install and enable must use the same handle value.
-							Int32 srqHandle;
-							// Read from UserHandle, which is also what the uninstall passes.
-							srqHandle = m_serviceRequestCallback.UserHandle;
+							// Install and enable must use the same handle value. It is read from
+							// UserHandle, which is also what the uninstall passes.
+							Int32 srqHandle = m_serviceRequestCallback.UserHandle;
 
 							// The handler must be installed before the event is enabled.
 							iEventManager.InstallHandler(
@@ -3506,17 +3475,12 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 			Int32 numDims,
 			Type arrayType)
 		{
-			// Array's Length property forces the array check in Debug build.
-			Array tmpArrayRef;
 			// Any non-null argument passes this assertion, because the parameter is already typed
 			// Array.
 			Debug.Assert(array is System.Array);
-			// The cast cannot fail for a non-null argument.
-			tmpArrayRef = (System.Array)array;
-			// Holds the length only to force the access.
-			Int32 tmpInt;
-			// Throws NullReferenceException for a null array in debug builds.
-			tmpInt = tmpArrayRef.Length;	// whatever this value is, it's not used
+			// Array's Length property forces the array check in Debug build: it throws
+			// NullReferenceException for a null array. The length is held only to force the access.
+			Int32 length = array.Length;	// whatever this value is, it's not used
 		}
 
 
