@@ -3449,12 +3449,12 @@ namespace Agilent.TMFrameworkInternal.InstrumentIO
 				// Thread details help tell apart disposal on one thread from use on another.
 				Thread currentThread = Thread.CurrentThread;
 				// A resource format string with four placeholders.
-				String ObjDisposedMsg1
+				String objDisposedMsgFormat
 					= SR.GetString("ObjectDisposedException_MessageFormat");
 				// Fills in the type, object hash code, thread hash code and thread name.
 				String msgText
 					= String.Format(
-						ObjDisposedMsg1,
+						objDisposedMsgFormat,
 						this.GetType(),
 						this.GetHashCode(),
 						currentThread.GetHashCode(),
